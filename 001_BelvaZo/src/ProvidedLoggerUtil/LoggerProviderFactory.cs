@@ -1,0 +1,44 @@
+using System;
+using BelvaZo.ProvidedLoggerUtil.Types;
+
+namespace BelvaZo.ProvidedLoggerUtil
+{
+    public class LoggerProviderFactory
+    {
+        private readonly object loggerLock = new object();
+
+        public LoggerProviderFactory(Func<bool, IProvidedLogger> createNewFunc)
+        {
+            // Null is rejected here.
+            CreateNewFunc = createNewFunc ?? throw new ArgumentNullException(nameof(createNewFunc));
+        }
+
+        private IProvidedLogger Logger { get; set; }
+        private Func<bool, IProvidedLogger> CreateNewFunc { get; }
+
+        public IProvidedLogger GetOrCreate(bool includeScope)
+        {
+            // Fast path skips the lock; the first caller gets Init, later callers Share.
+            if (Logger != null)
+            {
+                Logger.Share();
+                return Logger;
+            }
+
+            lock (loggerLock)
+            {
+                // Re-checked under the lock: a caller that saw null outside may find another
+                // caller already created it, and must then only register a share.
+                if (Logger == null)
+                {
+                    Logger = CreateNewFunc(includeScope);
+                    Logger.Init();
+                    return Logger;
+                }
+
+                Logger.Share();
+                return Logger;
+            }
+        }
+    }
+}
