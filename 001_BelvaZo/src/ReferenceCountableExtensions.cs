@@ -19,6 +19,20 @@ namespace BelvaZo
             }
         }
 
+        /// <summary>
+        /// Takes the first reference on a newly created object and returns it. Initialize is not
+        /// run again: the object's Create has already done that.
+        /// </summary>
+        public static T Init<T>(this T obj)
+            where T : IReferenceCountable
+        {
+            lock (obj.Lock)
+            {
+                Interlocked.Increment(ref obj.Count);
+                return obj;
+            }
+        }
+
         public static void Release<T>(this T obj)
             where T : IReferenceCountable
         {

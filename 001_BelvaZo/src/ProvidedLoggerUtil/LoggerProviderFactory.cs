@@ -21,7 +21,7 @@ namespace BelvaZo.ProvidedLoggerUtil
             // Fast path skips the lock; the first caller gets Init, later callers Share.
             if (Logger != null)
             {
-                Logger.Share();
+                Logger.TryShare();
                 return Logger;
             }
 
@@ -36,7 +36,7 @@ namespace BelvaZo.ProvidedLoggerUtil
                     return Logger;
                 }
 
-                Logger.Share();
+                Logger.TryShare();
                 return Logger;
             }
         }

@@ -202,4 +202,124 @@ namespace BelvaZo.LoggerCategoryUtil.DataGateway
             return new StorageQueuesCategory(parent);
         }
     }
+
+    /// <summary>
+    /// Leaf under DataGateway, and under Tools/Database.
+    /// </summary>
+    [Serializable]
+    public class CassandraCategory : ALoggerCategory
+    {
+        private CassandraCategory(ILoggerCategory parent) : base(parent, "Cassandra")
+        {
+        }
+
+        private CassandraCategory()
+        {
+        }
+
+        public static CassandraCategory Create(ILoggerCategory parent)
+        {
+            return new CassandraCategory(parent);
+        }
+    }
+
+    /// <summary>
+    /// Leaf under DataGateway.
+    /// </summary>
+    [Serializable]
+    public class CassandraClusterCategory : ALoggerCategory
+    {
+        private CassandraClusterCategory(ILoggerCategory parent) : base(parent, "CassandraCluster")
+        {
+        }
+
+        private CassandraClusterCategory()
+        {
+        }
+
+        public static CassandraClusterCategory Create(ILoggerCategory parent)
+        {
+            return new CassandraClusterCategory(parent);
+        }
+    }
+
+    /// <summary>
+    /// Leaf under DataGateway.
+    /// </summary>
+    [Serializable]
+    public class DBSCategory : ALoggerCategory
+    {
+        private DBSCategory(ILoggerCategory parent) : base(parent, "DBS")
+        {
+        }
+
+        private DBSCategory()
+        {
+        }
+
+        public static DBSCategory Create(ILoggerCategory parent)
+        {
+            return new DBSCategory(parent);
+        }
+    }
+
+    /// <summary>
+    /// Leaf under DataGateway.
+    /// </summary>
+    [Serializable]
+    public class TrendingCategory : ALoggerCategory
+    {
+        private TrendingCategory(ILoggerCategory parent) : base(parent, "Trending")
+        {
+        }
+
+        private TrendingCategory()
+        {
+        }
+
+        public static TrendingCategory Create(ILoggerCategory parent)
+        {
+            return new TrendingCategory(parent);
+        }
+    }
+
+    /// <summary>
+    /// Leaf under DataGateway.
+    /// </summary>
+    [Serializable]
+    public class FileOffloadCategory : ALoggerCategory
+    {
+        private FileOffloadCategory(ILoggerCategory parent) : base(parent, "FileOffload")
+        {
+        }
+
+        private FileOffloadCategory()
+        {
+        }
+
+        public static FileOffloadCategory Create(ILoggerCategory parent)
+        {
+            return new FileOffloadCategory(parent);
+        }
+    }
+
+    /// <summary>
+    /// Leaf under DataGateway.
+    /// </summary>
+    [Serializable]
+    public class CloudStorageCategory : ALoggerCategory
+    {
+        private CloudStorageCategory(ILoggerCategory parent) : base(parent, "CloudStorage")
+        {
+        }
+
+        private CloudStorageCategory()
+        {
+        }
+
+        public static CloudStorageCategory Create(ILoggerCategory parent)
+        {
+            return new CloudStorageCategory(parent);
+        }
+    }
 }
