@@ -69,25 +69,34 @@ namespace DalneVel.Tools.Cassandra.Database
             InitLogging();
 
             var logger = LoggerUtil.GetLogger(LoggerCategories.Tools.Database.Cassandra, "Tools.Cassandra");
-            logger.Debug("Clean: loading settings");
-
-            var settings = Settings.Instance;
-            var config = DatabaseConfig.Instance;
-            var cleaningManager = new CleaningManager(settings, config);
-
-            // Both flags may be given; the global partition is then cleaned first and the other
-            // partitions afterwards.
-            if (opt.LargePartition)
+            // The file output flushes on a timer only, so whatever the run wrote is flushed here,
+            // also when the clean fails.
+            try
             {
-                logger.Info("Clean: large partition");
-                // Wait wraps failures in an AggregateException, which the catch in Main prints.
-                cleaningManager.DeleteGlobalPartition().Wait();
+                logger.Debug("Clean: loading settings");
+
+                var settings = Settings.Instance;
+                var config = DatabaseConfig.Instance;
+                var cleaningManager = new CleaningManager(settings, config);
+
+                // Both flags may be given; the global partition is then cleaned first and the other
+                // partitions afterwards.
+                if (opt.LargePartition)
+                {
+                    logger.Info("Clean: large partition");
+                    // Wait wraps failures in an AggregateException, which the catch in Main prints.
+                    cleaningManager.DeleteGlobalPartition().Wait();
+                }
+
+                if (opt.SmallPartition)
+                {
+                    logger.Info("Clean: small partition");
+                    cleaningManager.DeleteAllPartitions().Wait();
+                }
             }
-
-            if (opt.SmallPartition)
+            finally
             {
-                logger.Info("Clean: small partition");
-                cleaningManager.DeleteAllPartitions().Wait();
+                logger.Flush();
             }
 
             return true;
