@@ -103,8 +103,8 @@ namespace DalneVel.Tools.Cassandra.Database.IO
         stringBuilder.AppendLine();
       }
 
-      //remove trailing lines
-      stringBuilder.RemoveLast(4);
+      //remove the trailing blank line
+      stringBuilder.RemoveLast(Environment.NewLine.Length);
 
       //safely write the file
       if (File.Exists(path))
