@@ -34,11 +34,11 @@ namespace Cassandra
                 if (!IsThisMachine(host))
                     throw new NoHostAvailableException($"No host is available: '{host}' is not this machine.");
 
-                var keyspace = Path.GetFullPath(Configuration.DefaultKeyspace ?? string.Empty);
-                if (string.IsNullOrEmpty(Configuration.DefaultKeyspace) || !Directory.Exists(keyspace))
-                    throw new InvalidOperationException($"Keyspace '{Configuration.DefaultKeyspace}' does not exist.");
+                var keyspace = Configuration.DefaultKeyspace;
+                if (string.IsNullOrEmpty(keyspace) || !Directory.Exists(keyspace))
+                    throw new InvalidOperationException($"Keyspace '{keyspace}' does not exist.");
 
-                return new Session(keyspace);
+                return new Session(Path.GetFullPath(keyspace));
             });
         }
 
