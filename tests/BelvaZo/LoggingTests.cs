@@ -13,7 +13,7 @@ namespace Tests.BelvaZo
     /// <summary>
     /// Rules, levels, categories, merging and scopes, as a caller of the library uses them.
     /// </summary>
-    [Collection("Console")]
+    [Collection("Process-wide logging")]
     public class LoggingTests
     {
         private static LoggerConfiguration Rule(LogLevel level, ILoggerCategory category, bool includeSubLevels, bool includeScope, ILoggerProvider provider)

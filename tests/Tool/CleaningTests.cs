@@ -11,8 +11,10 @@ namespace Tests.Tool
 {
     /// <summary>
     /// The clean jobs through CleaningManager, as Program joins it, on a keyspace folder of each
-    /// test's own.
+    /// test's own. Their loggers share the process-wide configuration that ProgramTests sets, so
+    /// they do not run beside it.
     /// </summary>
+    [Collection("Process-wide logging")]
     public class CleaningTests
     {
         private const string Global = "-1_-1_-1_-1";

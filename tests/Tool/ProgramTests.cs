@@ -12,7 +12,7 @@ namespace Tests.Tool
     /// The verbs as Program runs them, in the current folder. Settings.Instance reads the files
     /// once a process, so this is the only test that runs Clean.
     /// </summary>
-    [Collection("Console")]
+    [Collection("Process-wide logging")]
     public class ProgramTests
     {
         private static object Run(string method, object argument)
