@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using DalneVel.Tools.Cassandra.Database;
 using DalneVel.Tools.Cassandra.Database.Configuration;
 using Xunit;
@@ -53,25 +54,25 @@ namespace Tests.Tool
             => (T)typeof(CleaningManager).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, arguments);
 
         [Fact]
-        public void Large_partition_loses_its_rows_inside_the_window_in_every_hour()
+        public async Task Large_partition_loses_its_rows_inside_the_window_in_every_hour()
         {
             var config = Keyspace((Global, "00:00:00"), (Global, "00:30:00"), (Global, "01:30:00"), (Global, "02:45:00"),
                                   (Global, "03:00:00"), (Global, "03:00:01"), ("1_2_3_4", "00:30:00"));
             File.AppendAllLines(Path.Combine(config.KeySpace, "timetrace.tsv"), new[] { $"{Global}\t2023-12-31 23:59:59.000+0000\t{Guid.NewGuid()}" });
 
-            new CleaningManager(Settings(), config).DeleteGlobalPartition().Wait();
+            await new CleaningManager(Settings(), config).DeleteGlobalPartition();
 
             Assert.Equal(new[] { "-1_-1_-1_-1 03:00:01", "-1_-1_-1_-1 23:59:59", "1_2_3_4 00:30:00" }, Remaining(config));
         }
 
         [Fact]
-        public void Small_partitions_lose_their_rows_inside_the_window_and_the_global_one_is_left()
+        public async Task Small_partitions_lose_their_rows_inside_the_window_and_the_global_one_is_left()
         {
             var keys = Enumerable.Range(0, 30).Select(i => "7_" + i + "_1_1").Concat(new[] { "a", "1_2_3_4" }).ToList();
             var config = Keyspace(keys.SelectMany(key => new[] { (key, "01:00:00"), (key, "04:00:00") })
                                       .Append((Global, "01:00:00")).ToArray());
 
-            new CleaningManager(Settings(), config).DeleteAllPartitions().Wait();
+            await new CleaningManager(Settings(), config).DeleteAllPartitions();
 
             Assert.Equal(keys.Select(key => key + " 04:00:00").Append(Global + " 01:00:00").OrderBy(row => row, StringComparer.Ordinal), Remaining(config));
         }
