@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using Cassandra;
 using DalneVel.Tools.Cassandra.Database.Configuration;
@@ -238,6 +239,7 @@ namespace DalneVel.Tools.Cassandra.Database
             // A new queue per partition bounds how many deletes are outstanding, so reading rows
             // cannot get far ahead of deleting them.
             var queue = new AsyncBoundedQueue<TimeTraceKey>(bufferSize, maxConcurrentConsumers, DeleteFunc);
+            Exception readException = null;
 
             try
             {
@@ -255,9 +257,10 @@ namespace DalneVel.Tools.Cassandra.Database
             }
             catch (Exception ex)
             {
-                // A read failure is logged but not rethrown; the deletes already queued still run
-                // and the caller moves on to the next range.
+                // A read failure is logged, and rethrown once the deletes already queued have run,
+                // so the caller neither counts the partition as cleaned nor reports success.
                 Logger.Error($"Reading partition '{partitionKey}' from {startTime} to {endTime} failed:\n{ex}");
+                readException = ex;
             }
 
             Logger.Debug("Flushing pending queries for partition: " + partitionKey);
@@ -265,6 +268,7 @@ namespace DalneVel.Tools.Cassandra.Database
             // cleaned one after another.
             await queue.FlushAsync();
             Logger.Debug("Flushed pending queries for partition: " + partitionKey);
+            if (readException != null) ExceptionDispatchInfo.Throw(readException);
         }
 
         private async Task DeleteFunc(TimeTraceKey key)

@@ -63,6 +63,10 @@ namespace Tests.Tool
             await new CleaningManager(Settings(), config).DeleteGlobalPartition();
 
             Assert.Equal(new[] { "-1_-1_-1_-1 03:00:01", "-1_-1_-1_-1 23:59:59", "1_2_3_4 00:30:00" }, Remaining(config));
+
+            // A read that fails is not reported as a cleaned partition.
+            File.AppendAllLines(Path.Combine(config.KeySpace, "timetrace.tsv"), new[] { Global + "\tunreadable" });
+            await Assert.ThrowsAsync<InvalidOperationException>(() => new CleaningManager(Settings(), config).DeleteGlobalPartition());
         }
 
         [Fact]
