@@ -110,11 +110,21 @@ namespace BelvaZo
         public void Dispose()
         {
             // Flush runs first, while the provided loggers are still registered. The helper is
-            // then swapped, so level checks report disabled from here on.
-            Flush();
+            // then swapped, so level checks report disabled from here on. A failure, of the flush
+            // or of a provided logger's disposal, is rethrown only once all of them are disposed.
+            var innerExceptions = new List<Exception>();
+            try
+            {
+                Flush();
+            }
+            catch (Exception ex)
+            {
+                innerExceptions.Add(ex);
+            }
 
             _loggerHelper = LoggerHelper.AllDisabled;
 
+            // Flush returns at the same check, so nothing has failed when this returns.
             if (ProvidedLoggers == null || !ProvidedLoggers.Any())
             {
                 return;
@@ -123,10 +133,25 @@ namespace BelvaZo
             foreach (var providedLoggerList in ProvidedLoggers.Values)
             {
                 // Null entries are skipped.
-                providedLoggerList.ForEach(logger => { logger?.Dispose(); });
+                providedLoggerList.ForEach(logger =>
+                {
+                    try
+                    {
+                        logger?.Dispose();
+                    }
+                    catch (Exception ex)
+                    {
+                        innerExceptions.Add(ex);
+                    }
+                });
             }
             // With the dictionary emptied, a later Flush or Dispose returns at its first check.
             ProvidedLoggers.Clear();
+
+            if (innerExceptions.Any())
+            {
+                throw new AggregateException("Exception occured during AggregateLogger.Dispose", innerExceptions);
+            }
         }
 
         public virtual bool IsEnabled(LogLevel level)

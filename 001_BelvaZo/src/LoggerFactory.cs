@@ -34,19 +34,30 @@ namespace BelvaZo
 
         /// <summary>
         /// Disposing a logger raises OnDispose, which calls Remove. Remove re-enters syncLock on
-        /// the same thread and edits LoggerCache, so the loop iterates a copy.
+        /// the same thread and edits LoggerCache, so the loop iterates a copy. A logger that fails
+        /// to dispose does not keep the others from it; the failures are rethrown at the end.
         /// </summary>
         public void Dispose()
         {
+            var innerExceptions = new List<Exception>();
             lock (syncLock)
             {
                 foreach (WeakReference<WrappedLogger> weakReference in LoggerCache.Values.ToArray())
                 {
-                    if (weakReference.TryGetTarget(out WrappedLogger logger)) logger.Dispose();
+                    try
+                    {
+                        if (weakReference.TryGetTarget(out WrappedLogger logger)) logger.Dispose();
+                    }
+                    catch (Exception ex)
+                    {
+                        innerExceptions.Add(ex);
+                    }
                 }
 
                 LoggerCache.Clear();
             }
+
+            if (innerExceptions.Any()) throw new AggregateException("Exception occured during LoggerFactory.Dispose", innerExceptions);
         }
 
         /// <summary>
@@ -78,8 +89,21 @@ namespace BelvaZo
             }
 
             // The old logger state is disposed outside syncLock, so provider cleanup does not
-            // block GetLogger.
-            foreach (IDisposable disposable in disposables) disposable.Dispose();
+            // block GetLogger. Each is disposed even if an earlier one throws.
+            var innerExceptions = new List<Exception>();
+            foreach (IDisposable disposable in disposables)
+            {
+                try
+                {
+                    disposable.Dispose();
+                }
+                catch (Exception ex)
+                {
+                    innerExceptions.Add(ex);
+                }
+            }
+
+            if (innerExceptions.Any()) throw new AggregateException("Exception occured during LoggerFactory.SetConfiguration", innerExceptions);
 
             return affectedCategories;
         }

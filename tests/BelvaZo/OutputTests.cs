@@ -80,6 +80,14 @@ namespace Tests.BelvaZo
             output.Write(Event("second"));
             output.Flush();
             Assert.Equal("second" + Environment.NewLine, ReadShared(path));
+
+            // A rotation that fails, here because the file was removed, leaves the writer working.
+            File.Delete(path);
+            output.Write(Event("into the removed file"));
+            try { output.Flush(); } catch (IOException) { }
+            output.Write(Event("third"));
+            output.Flush();
+            Assert.Equal("third" + Environment.NewLine, ReadShared(path));
             ((IDisposable)output).Dispose();
         }
 
@@ -97,6 +105,38 @@ namespace Tests.BelvaZo
             second.Dispose();
             Assert.True(first.Disposed);
             Assert.NotSame(first, provider.CreateLogger(false));
+            Assert.False(provider.CreateLogger(false).Equals((object)new ConsoleLoggerProvider().CreateLogger(false)));
+
+            // An output whose flush fails is still released, and the logger's levels switched off.
+            using var instance = LoggerInstance.Create();
+            var stream = new MemoryStream();
+            var configuration = LoggerConfiguration.Create();
+            configuration.AddRule(LoggerConfigRule.Create(LogLevel.Info, LoggerCategories.Monitor, false, false, new MemoryLoggerProvider(stream)));
+            instance.SetLogging(configuration);
+            var logger = instance.GetLogger(LoggerCategories.Monitor);
+            var output = logger.GetTargetsFor(LogLevel.Info, false).Single();
+            logger.Info("buffered");
+            stream.Dispose();
+            Assert.Throws<AggregateException>(() => logger.Dispose());
+            Assert.True(output.Disposed);
+            Assert.False(logger.IsInfoEnabled);
+
+            // Nor does a failing output keep the other loggers from releasing theirs, on a reload
+            // or when the instance is disposed.
+            var reloaded = LoggerInstance.Create();
+            var closed = new MemoryStream();
+            configuration = LoggerConfiguration.Create();
+            configuration.AddRule(LoggerConfigRule.Create(LogLevel.Info, LoggerCategories.Monitor, true, false, new MemoryLoggerProvider(closed)));
+            reloaded.SetLogging(configuration);
+            var one = reloaded.GetLogger(LoggerCategories.Monitor);
+            reloaded.GetLogger(LoggerCategories.Monitor.Memory);
+            output = one.GetTargetsFor(LogLevel.Info, false).Single();
+            one.Info("buffered");
+            closed.Dispose();
+            Assert.Throws<AggregateException>(() => reloaded.SetLogging(configuration, true));
+            one.Info("buffered again");
+            Assert.Throws<AggregateException>(() => reloaded.Dispose());
+            Assert.True(output.Disposed);
 
             var created = 0;
             var factory = new LoggerProviderFactory(includeScope =>

@@ -34,26 +34,32 @@ namespace BelvaZo.ProvidedLoggerUtil.Types
         protected abstract void DisposeInner();
 
         /// <summary>
-        /// Flushes, then releases one reference. Callers sharing the same instance each trigger a
-        /// flush on their own dispose.
+        /// Flushes, then releases one reference, also when the flush fails. Callers sharing the
+        /// same instance each trigger a flush on their own dispose.
         /// </summary>
         void IDisposable.Dispose()
         {
             if (this.Disposed)
                 return;
 
-            this.Flush();
-            this.ReferenceCounter.Release();
+            try
+            {
+                this.Flush();
+            }
+            finally
+            {
+                this.ReferenceCounter.Release();
+            }
         }
 
         public override bool Equals(object obj)
         {
             if (this == obj) return true;
-            return obj is AProvidedLogger other && this.Equals(other);
+            return obj is AProvidedLogger other && this.Equals((IProvidedLogger)other);
         }
 
         /// <summary>
-        /// Hash uses IncludeScope only. Derived types that compare more fields override it.
+        /// Hash uses IncludeScope only. Derived types that compare more fields may override it.
         /// </summary>
         public override int GetHashCode() => this.IncludeScope.GetHashCode();
 

@@ -100,11 +100,17 @@ namespace BelvaZo.ProvidedLoggerUtil.Types.File
 
             // Closes the timer and handle so the file can be moved. Monitor locks are reentrant,
             // so this nested lock inside Flush does not deadlock. Reset then opens a new file and
-            // timer.
+            // timer, also when the move fails, so a failed rotation does not stop the logging.
             this.Dispose();
             var archiveFilePath = System.IO.Path.Combine(File.Directory, this.File.NameWithoutExtension + "-" + FileWriter.DateTimeNow + this.File.Extension);
-            System.IO.File.Move(this.File.Path, archiveFilePath);
-            this.Reset();
+            try
+            {
+                System.IO.File.Move(this.File.Path, archiveFilePath);
+            }
+            finally
+            {
+                this.Reset();
+            }
         }
 
         /// <summary>
