@@ -70,8 +70,8 @@ namespace BelvaZo
                 try
                 {
                     // A category appears once per rule, so it can repeat. SetConfiguration
-                    // collapses the repeats into a set.
-                    return Rules.Select(r => r.Category);
+                    // collapses the repeats into a set. ToList reads the rules under the lock.
+                    return Rules.Select(r => r.Category).ToList();
                 }
                 finally
                 {
@@ -137,8 +137,17 @@ namespace BelvaZo
             if (configuration is not LoggerConfiguration loggerConfiguration) throw new InvalidOperationException("Cannot aggregate LoggerConfiguration with " + configuration.GetType().Name);
 
             // The set drops incoming rules that are equal under LoggerConfigRule equality, so each
-            // is merged only once.
-            HashSet<LoggerConfigRule> newRules = new HashSet<LoggerConfigRule>(loggerConfiguration.Rules);
+            // is merged only once. The incoming list is read under its own lock.
+            HashSet<LoggerConfigRule> newRules;
+            loggerConfiguration.RulesLock.EnterReadLock();
+            try
+            {
+                newRules = new HashSet<LoggerConfigRule>(loggerConfiguration.Rules);
+            }
+            finally
+            {
+                loggerConfiguration.RulesLock.ExitReadLock();
+            }
             if (newRules.Count <= 0) return new HashSet<ILoggerCategory>();
 
             HashSet<ILoggerCategory> affectedCategories = new HashSet<ILoggerCategory>();
@@ -159,25 +168,30 @@ namespace BelvaZo
                     {
                         affectedCategories.Add(newRule.Category);
 
-                        // This loop enumerates the snapshot, so removing from Rules here cannot
-                        // invalidate it. Each existing rule equal to the incoming one is swapped
-                        // for a merged rule.
-                        foreach (LoggerConfigRule existingRule in existingRules.Where(r => r.Equals(newRule)))
+                        // An existing rule equal to the incoming one, or else the first with its
+                        // level, category and flags whatever its providers, is swapped for a merged
+                        // rule. The snapshot takes the merged rule too, so a later incoming rule
+                        // with that level, category and flags merges into it.
+                        LoggerConfigRule existingRule = existingRules.FirstOrDefault(r => r.Equals(newRule))
+                                                        ?? existingRules.FirstOrDefault(r => Equals(r.LogLevel, newRule.LogLevel) && Equals(r.Category, newRule.Category)
+                                                                                             && r.IncludeSubLevels == newRule.IncludeSubLevels && r.IncludeScope == newRule.IncludeScope);
+                        if (existingRule != null)
                         {
                             //Merges the providers so the new ones will also be used.
                             IEnumerable<ILoggerProvider> newProviders = existingRule.LoggerProviders.Union(newRule.LoggerProviders);
-                            // The incoming rule's level and flags win. Only the providers are
+                            // Level and flags are those of both rules. Only the providers are
                             // combined, as a union of both sets.
                             LoggerConfigRule mergedRule = LoggerConfigRule.Create(newRule.LogLevel, newRule.Category, newRule.IncludeSubLevels, newRule.IncludeScope, newProviders);
 
                             Rules.Remove(existingRule);
                             Rules.Add(mergedRule);
+                            existingRules[existingRules.IndexOf(existingRule)] = mergedRule;
 
                             alreadyAdded.Add(newRule);
                         }
                     }
 
-                    // Incoming rules with no equal existing rule are appended unchanged.
+                    // Incoming rules with no such existing rule are appended unchanged.
                     foreach (LoggerConfigRule remainingRule in newRules.Except(alreadyAdded))
                     {
                         Rules.Add(remainingRule);
@@ -215,12 +229,16 @@ namespace BelvaZo
             return obj.GetType() == GetType() && Equals((LoggerConfiguration)obj);
         }
 
+        /// <summary>
+        /// Equals ignores the order of the rules and checks only membership, so the count is what
+        /// every equal configuration shares.
+        /// </summary>
         public override int GetHashCode()
         {
             RulesLock.EnterReadLock();
             try
             {
-                return Rules != null ? Rules.GetHashCode() : 0;
+                return Rules != null ? Rules.Count : 0;
             }
             finally
             {

@@ -103,7 +103,9 @@ namespace Tests.BelvaZo
             Assert.Contains("|Tools.Database.Cassandra.Cleaner|deep", all);
             Assert.Contains("|Tools.Database|middle", all);
             Assert.DoesNotContain("sibling", all);
-            Assert.DoesNotContain("deep", Read(database, withoutSubs));
+            var direct = Read(database, withoutSubs);
+            Assert.Contains("|Tools.Database|middle", direct);
+            Assert.DoesNotContain("deep", direct);
         }
 
         [Fact]
@@ -158,9 +160,18 @@ namespace Tests.BelvaZo
             var expected = Rule(LogLevel.Info, LoggerCategories.Monitor, true, true, provider);
             expected.AddRule(LoggerConfigRule.Create(LogLevel.Info, LoggerCategories.Spectrum, true, true, provider));
             Assert.Equal(expected, configuration);
+            Assert.Equal(expected.GetHashCode(), configuration.GetHashCode());
             Assert.Equal(new ILoggerCategory[] { LoggerCategories.Monitor, LoggerCategories.Spectrum }, affected.OrderBy(c => c.Name));
             Assert.Empty(configuration.AggregateWith(LoggerConfiguration.Create()));
             Assert.Throws<InvalidOperationException>(() => configuration.AggregateWith(new OtherConfiguration()));
+
+            // A rule that differs only in its outputs gains them, instead of being added beside.
+            var memory = new MemoryLoggerProvider(new MemoryStream());
+            configuration.AggregateWith(Rule(LogLevel.Info, LoggerCategories.Monitor, true, true, memory));
+            Assert.Equal(new ILoggerProvider[] { provider, memory }, Assert.Single(configuration.GetRules(LoggerCategories.Monitor)).LoggerProviders);
+
+            // The categories are read at once, so rules added while a caller walks them do not disturb it.
+            foreach (var category in configuration.ContainedCategories) configuration.AddRule(LoggerConfigRule.Create(LogLevel.Warn, category, false, false, provider));
         }
 
         [Fact]

@@ -28,11 +28,13 @@ namespace BelvaZo.ProvidedLoggerUtil
             lock (loggerLock)
             {
                 // Re-checked under the lock: a caller that saw null outside may find another
-                // caller already created it, and must then only register a share.
+                // caller already created it, and must then only register a share. The logger is
+                // published only after Init, so the fast path never shares it before.
                 if (Logger == null)
                 {
-                    Logger = CreateNewFunc(includeScope);
-                    Logger.Init();
+                    var logger = CreateNewFunc(includeScope);
+                    logger.Init();
+                    Logger = logger;
                     return Logger;
                 }
 

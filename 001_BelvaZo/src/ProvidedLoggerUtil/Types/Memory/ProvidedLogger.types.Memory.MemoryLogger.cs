@@ -57,9 +57,10 @@ namespace BelvaZo.ProvidedLoggerUtil.Types.Memory
             if (other is null)
                 return false;
 
-            // The stream is not compared. Two MemoryLoggers over different streams with the same
-            // IncludeScope are equal.
-            return other is MemoryLogger memoryLogger && this.IncludeScope == memoryLogger.IncludeScope;
+            // Two MemoryLoggers are equal when they write to the same stream with the same
+            // IncludeScope.
+            return other is MemoryLogger memoryLogger && this.IncludeScope == memoryLogger.IncludeScope
+                   && this.StreamWriter.BaseStream == memoryLogger.StreamWriter.BaseStream;
         }
 
         /// <summary>
