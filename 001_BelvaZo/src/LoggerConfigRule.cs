@@ -75,10 +75,7 @@ namespace BelvaZo
                 return true;
             }
 
-            if (!(Equals(this.LogLevel, other.LogLevel) &&
-                  Equals(this.Category, other.Category) &&
-                  this.IncludeSubLevels == other.IncludeSubLevels &&
-                  this.IncludeScope == other.IncludeScope))
+            if (!EqualsIgnoringProviders(other))
             {
                 return false;
             }
@@ -101,6 +98,17 @@ namespace BelvaZo
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Compares level, category and both flags, the values GetHashCode hashes.
+        /// </summary>
+        internal bool EqualsIgnoringProviders(LoggerConfigRule other)
+        {
+            return Equals(this.LogLevel, other.LogLevel) &&
+                   Equals(this.Category, other.Category) &&
+                   this.IncludeSubLevels == other.IncludeSubLevels &&
+                   this.IncludeScope == other.IncludeScope;
         }
 
         public override bool Equals(object obj)

@@ -173,8 +173,7 @@ namespace BelvaZo
                         // rule. The snapshot takes the merged rule too, so a later incoming rule
                         // with that level, category and flags merges into it.
                         LoggerConfigRule existingRule = existingRules.FirstOrDefault(r => r.Equals(newRule))
-                                                        ?? existingRules.FirstOrDefault(r => Equals(r.LogLevel, newRule.LogLevel) && Equals(r.Category, newRule.Category)
-                                                                                             && r.IncludeSubLevels == newRule.IncludeSubLevels && r.IncludeScope == newRule.IncludeScope);
+                                                        ?? existingRules.FirstOrDefault(r => r.EqualsIgnoringProviders(newRule));
                         if (existingRule != null)
                         {
                             //Merges the providers so the new ones will also be used.

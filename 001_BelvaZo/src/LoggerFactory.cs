@@ -39,20 +39,12 @@ namespace BelvaZo
         /// </summary>
         public void Dispose()
         {
-            var innerExceptions = new List<Exception>();
+            List<Exception> innerExceptions;
             lock (syncLock)
             {
-                foreach (WeakReference<WrappedLogger> weakReference in LoggerCache.Values.ToArray())
-                {
-                    try
-                    {
-                        if (weakReference.TryGetTarget(out WrappedLogger logger)) logger.Dispose();
-                    }
-                    catch (Exception ex)
-                    {
-                        innerExceptions.Add(ex);
-                    }
-                }
+                innerExceptions = DisposeEach(LoggerCache.Values.ToArray()
+                                                         .Select(weakReference => weakReference.TryGetTarget(out WrappedLogger logger) ? logger : null)
+                                                         .Where(logger => logger != null));
 
                 LoggerCache.Clear();
             }
@@ -90,19 +82,7 @@ namespace BelvaZo
 
             // The old logger state is disposed outside syncLock, so provider cleanup does not
             // block GetLogger. Each is disposed even if an earlier one throws.
-            var innerExceptions = new List<Exception>();
-            foreach (IDisposable disposable in disposables)
-            {
-                try
-                {
-                    disposable.Dispose();
-                }
-                catch (Exception ex)
-                {
-                    innerExceptions.Add(ex);
-                }
-            }
-
+            var innerExceptions = DisposeEach(disposables);
             if (innerExceptions.Any()) throw new AggregateException("Exception occured during LoggerFactory.SetConfiguration", innerExceptions);
 
             return affectedCategories;
@@ -178,6 +158,27 @@ namespace BelvaZo
             newLogger.OnDispose += () => Remove(cacheKey, newWeakReference);
 
             return newLogger;
+        }
+
+        /// <summary>
+        /// Disposes every item, also after one throws, and returns what they threw.
+        /// </summary>
+        private static List<Exception> DisposeEach(IEnumerable<IDisposable> disposables)
+        {
+            var innerExceptions = new List<Exception>();
+            foreach (IDisposable disposable in disposables)
+            {
+                try
+                {
+                    disposable.Dispose();
+                }
+                catch (Exception ex)
+                {
+                    innerExceptions.Add(ex);
+                }
+            }
+
+            return innerExceptions;
         }
 
         private List<IDisposable> ReloadExistingLoggers()
