@@ -269,7 +269,7 @@ namespace BelvaZo
                 return;
             }
             var logEventInfo = LogEventInfo.Create(this, LogLevel.Info, message, scope, args);
-                Log(logEventInfo);
+            Log(logEventInfo);
         }
 
         public void Warn(string message, params object[] args)

@@ -276,10 +276,10 @@ namespace BelvaZo
         protected bool Equals(LoggerConfiguration other)
         {
             RulesLock.EnterReadLock();
-            List<LoggerConfigRule> rulesLists;
+            List<LoggerConfigRule> rules;
             try
             {
-                rulesLists = Rules.ToList();
+                rules = Rules.ToList();
             }
             finally
             {
@@ -299,10 +299,10 @@ namespace BelvaZo
 
             // The comparison ignores order: the counts must be equal and every rule must appear in
             // the other list. Two empty lists are equal.
-            if (rulesLists.Count != otherRules.Count) return false;
-            if (rulesLists.Count == 0) return true;
+            if (rules.Count != otherRules.Count) return false;
+            if (rules.Count == 0) return true;
 
-            return rulesLists.All(otherRules.Contains);
+            return rules.All(otherRules.Contains);
         }
     }
 }

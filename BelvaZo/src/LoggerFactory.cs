@@ -98,8 +98,8 @@ namespace BelvaZo
         /// </summary>
         private CompositeDisposalLogger GetLoggerInner(ILoggerCategory category, string additionalName)
         {
-            WrappedLogger alreadyCreatedLogger;
-            bool incrementToDisabled = false;
+            WrappedLogger logger;
+            bool preShared = false;
             lock (syncLock)
             {
                 LoggerCacheKey cacheKey = LoggerCacheKey.Create(category, additionalName);
@@ -108,23 +108,23 @@ namespace BelvaZo
                 if (LoggerCache.TryGetValue(cacheKey, out WeakReference<WrappedLogger> referencedLogger) && referencedLogger.TryGetTarget(out WrappedLogger existingLogger))
                 {
                     existingLogger.PreShare(); //Ensures that no call to Remove() removes the cached value. Will be rolled back by call PostShare outside the lock.
-                    incrementToDisabled = true;
-                    alreadyCreatedLogger = existingLogger;
+                    preShared = true;
+                    logger = existingLogger;
                 }
                 else
                 {
-                    //The returned newly created logger will be considered nondisabled so no call to PostShare() will occur, anything else would be a farce.
-                    alreadyCreatedLogger = CreateNewLogger(cacheKey);
+                    //The returned newly created logger is not pre-shared, so no call to PostShare() will occur.
+                    logger = CreateNewLogger(cacheKey);
                 }
             }
 
             //Share doesn't change (except for reference count and in a special case of previously disabled logger also disablement)
             //for enabled loggers until created adapters are being disposed, so we don't lose any config information.
-            CompositeDisposalLogger newInstance = alreadyCreatedLogger.Share();
+            CompositeDisposalLogger newInstance = logger.Share();
 
             //Finish the synchronization for a race condition where the logger is fully released before the new reference is shared.
             //In that case, may leak the inner loggers and adapters and possibly even open handles or streams.
-            if (incrementToDisabled) alreadyCreatedLogger.PostShare();
+            if (preShared) logger.PostShare();
 
             return newInstance;
         }
@@ -138,7 +138,7 @@ namespace BelvaZo
             lock (syncLock)
             {
                 if (!LoggerCache.TryGetValue(cacheKey, out WeakReference<WrappedLogger> existingLogger)) return;
-                if (existingLogger.TryGetTarget(out WrappedLogger alreadyCreated) && !ReferenceEquals(existingLogger, toBeRemoved)) return; //Already updated pointer and an uninitialized (will be shared after the lock exits) logger exists
+                if (existingLogger.TryGetTarget(out WrappedLogger _) && !ReferenceEquals(existingLogger, toBeRemoved)) return; //Already updated pointer and an uninitialized (will be shared after the lock exits) logger exists
 
                 LoggerCache.Remove(cacheKey); //We are removing the old logger and should create a new one next Get call
             }

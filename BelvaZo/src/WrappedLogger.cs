@@ -111,7 +111,7 @@ namespace BelvaZo
 
         public string Name { get { return InnerLogger.Name; } }
 
-        public LoggerCategoryUtil.ILoggerCategory Category
+        public ILoggerCategory Category
         {
             get { return InnerLogger.Category; }
         }

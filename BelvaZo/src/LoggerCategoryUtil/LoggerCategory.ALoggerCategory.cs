@@ -25,7 +25,7 @@ namespace BelvaZo.LoggerCategoryUtil
             this.Parent = parent ?? throw new ArgumentNullException(nameof(parent));
             // Children of All keep the bare name, deeper categories get a dotted path. "Net" under
             // All gives "Net"; "Http" under "Net" gives "Net.Http".
-            Name = parent.Equals(LoggerCategoryUtil.LoggerCategories.All) ? name : parent.Name + "." + name;
+            Name = parent.Equals(LoggerCategories.All) ? name : parent.Name + "." + name;
             // Registers with the parent before any derived constructor body runs. Constructing the
             // same name twice adds two children.
             parent.AddChild(this);
@@ -45,8 +45,7 @@ namespace BelvaZo.LoggerCategoryUtil
                 // The seen set uses name-based equality. Same-named categories are visited once,
                 // and cycles stop.
                 var seen = new HashSet<ILoggerCategory>();
-                var self = this;
-                foreach (ILoggerCategory loggerCategory in Traversal(self, n => n.Children, seen))
+                foreach (ILoggerCategory loggerCategory in Traversal(this, n => n.Children, seen))
                 {
                     yield return loggerCategory;
                 }

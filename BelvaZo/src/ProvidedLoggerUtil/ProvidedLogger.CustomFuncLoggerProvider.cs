@@ -32,7 +32,7 @@ namespace BelvaZo.ProvidedLoggerUtil
         public IProvidedLogger CreateLogger(bool includeScope) => this.Factory.GetOrCreate(includeScope);
 
         private IProvidedLogger CreateNew(IFormatter<string> formatter, bool includeScope) =>
-            CustomFuncLogger.Create(includeScope, this.Name, (method, message) => { this.LogFunc(method, message); }, formatter);
+            CustomFuncLogger.Create(includeScope, this.Name, (identifier, message) => { this.LogFunc(identifier, message); }, formatter);
 
         public bool Equals(CustomFuncLoggerProvider other) =>
             other != null && this.Name == other.Name;

@@ -19,15 +19,15 @@ namespace BelvaZo.ProvidedLoggerUtil.Types.Custom
         /// <summary>
         /// A null callback is accepted. Write then does nothing.
         /// </summary>
-        public static IProvidedLogger Create(bool includeScope, string name, LogFunc add, IFormatter<string> formatter)
+        public static IProvidedLogger Create(bool includeScope, string identifier, LogFunc logMethod, IFormatter<string> formatter)
         {
             if (formatter == null) throw new System.ArgumentNullException(nameof(formatter));
-            return new CustomFuncLogger(includeScope, name, add, formatter);
+            return new CustomFuncLogger(includeScope, identifier, logMethod, formatter);
         }
 
         public override bool Equals(IProvidedLogger other)
         {
-            if ((other is CustomFuncLogger customFuncLogger))
+            if (other is CustomFuncLogger customFuncLogger)
                 return this.Equals(customFuncLogger);
 
             return false;

@@ -55,7 +55,7 @@ namespace BelvaZo.ProvidedLoggerUtil.Types.File
 
         public override bool Equals(IProvidedLogger other)
         {
-            if ((other is FileLogger fileLogger))
+            if (other is FileLogger fileLogger)
                 return this.Equals(fileLogger);
 
             return false;
