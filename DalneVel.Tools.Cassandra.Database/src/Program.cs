@@ -46,8 +46,8 @@ namespace DalneVel.Tools.Cassandra.Database
             }
 
             Console.WriteLine("Press any key to exit...");
-            // Blocks until a key is pressed so the console window stays open; this waits forever
-            // when input is redirected.
+            // Blocks until a key is pressed so the console window stays open; this throws when
+            // input is redirected.
             Console.ReadKey();
         }
 
