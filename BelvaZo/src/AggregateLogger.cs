@@ -130,21 +130,9 @@ namespace BelvaZo
                 return;
             }
 
-            foreach (var providedLoggerList in ProvidedLoggers.Values)
-            {
-                // Null entries are skipped.
-                providedLoggerList.ForEach(logger =>
-                {
-                    try
-                    {
-                        logger?.Dispose();
-                    }
-                    catch (Exception ex)
-                    {
-                        innerExceptions.Add(ex);
-                    }
-                });
-            }
+            // Null entries are skipped.
+            innerExceptions.AddRange(LoggerFactory.DisposeEach(ProvidedLoggers.Values.SelectMany(providedLoggerList => providedLoggerList)
+                                                                                      .Where(logger => logger != null)));
             // With the dictionary emptied, a later Flush or Dispose returns at its first check.
             ProvidedLoggers.Clear();
 

@@ -163,7 +163,7 @@ namespace BelvaZo
         /// <summary>
         /// Disposes every item, also after one throws, and returns what they threw.
         /// </summary>
-        private static List<Exception> DisposeEach(IEnumerable<IDisposable> disposables)
+        internal static List<Exception> DisposeEach(IEnumerable<IDisposable> disposables)
         {
             var innerExceptions = new List<Exception>();
             foreach (IDisposable disposable in disposables)
